@@ -862,10 +862,12 @@ public class GameEventsHandler : MonoBehaviour
 
 							else
 							{
-								// Without BOOM, the two squares to the right of the origin are
-								// cleared, which are the two pawns in the frame.
-								TileAffected.Add(originTile.MiddleRight);
-								TileAffected.Add(originTile.MiddleRight.MiddleRight);
+								// Without BOOM, the two squares to the right of the left-hand
+								// bishop are cleared, which are the two pawns in the frame, whichever
+								// bishop moves.
+								TileInfo leftTile = string.CompareOrdinal(originTile.name, targetTile.name) < 0 ? originTile : targetTile;
+								TileAffected.Add(leftTile.MiddleRight);
+								TileAffected.Add(leftTile.MiddleRight.MiddleRight);
 							}
 
 							foreach (TileInfo Tile in TileAffected)
@@ -893,11 +895,12 @@ public class GameEventsHandler : MonoBehaviour
 							gameHandler.updateCoinDisplay();
 
 							// Both tiles are cleared before moving so MovePieceToTile does not
-							// find the square still occupied.
+							// find the square still occupied. The partner takes the origin, so the
+							// two bishops trade squares.
 							pieceOne.CurrentTile = null;
 							pieceTwo.CurrentTile = null;
 
-							pieceTwo.MovePieceToTile(targetTile.name);
+							pieceTwo.MovePieceToTile(originTile.name);
 
 							if ((gameHandler.TrinketInv.Contains(TrinketIDBoom)))
 							{

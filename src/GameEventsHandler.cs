@@ -1085,14 +1085,14 @@ public class GameEventsHandler : MonoBehaviour
 
 					if (QueenCheck)
 					{
-						if (Royal_Affair_Count++ < 10)
+						if (Royal_Affair_Count < 10)
 						{
 							Royal_Affair_Count++;
 							break;
 						}
 					}
 
-					if (QueenCheck && Royal_Affair_Count++ == 10)
+					if (QueenCheck && Royal_Affair_Count == 10)
 					{
 						Royal_Affair_Count = 0;
 						break;

@@ -214,11 +214,15 @@ public class GameTests : IDisposable
 	}
 
 	[Fact]
-	public void RoyalAffairCountsWhileTheQueenIsBesideTheKing()
+	public void RoyalAffairCountsOneAMoveToTenWhileTheQueenIsBesideTheKing()
 	{
 		Round("4k3/8/8/8/8/8/8/3QK3 w - - 0 1", "Royal_Affair");
-		Move("d1d2");
-		Assert.True(events.Royal_Affair_Count > 0);
+		for (int move = 1; move <= 11; move++)
+		{
+			Move(move % 2 == 1 ? "d1d2" : "d2d1");
+			Assert.Equal(move % 11, events.Royal_Affair_Count);
+		}
+
 		Move("d2d5");
 		Move("d5d6");
 		Assert.Equal(0, events.Royal_Affair_Count);

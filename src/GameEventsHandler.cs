@@ -104,7 +104,7 @@ public class GameEventsHandler : MonoBehaviour
 		if (gameHandler.TrinketInv.Contains(TrinketID))
 		{
 
-			Regex TrueRegCntWZ = new Regex("B");
+			Regex PieceRegex = new Regex("B");
 
 			string PieceToFind = "B";
 			string PieceToReplace = "Z";
@@ -120,11 +120,11 @@ public class GameEventsHandler : MonoBehaviour
 			// '/' keep their own slot and indices map straight back when joined.
 			string[] CharList = CleanFEN.Select(c => c.ToString()).ToArray();
 
-			int LegCWZ = TrueRegCntWZ.Matches(CleanFEN).Count;
+			int PieceCount = PieceRegex.Matches(CleanFEN).Count;
 
 			// With more eggs than B pieces, this path returns the position unchanged. Otherwise it
 			// converts one random P per egg.
-			if (DragonCount > LegCWZ)
+			if (DragonCount > PieceCount)
 			{
 
 				CleanFEN.Replace(PieceToFind, PieceToReplace);
@@ -155,7 +155,7 @@ public class GameEventsHandler : MonoBehaviour
 					// Draws with replacement, so the same pawn can be picked twice and fewer pawns
 					// than DragonCount may change. If there is no P, Next(0, 0) returns 0 and
 					// indexing the empty list throws.
-					int pos = PPIndex.ToArray()[gameHandler.r.Next(0, PPIndex.Count)];
+					int pos = PPIndex[gameHandler.r.Next(0, PPIndex.Count)];
 					// randomCount tracks every draw from the shared Random; keep it next to each
 					// r.Next call.
 					gameHandler.randomCount++;
@@ -182,9 +182,6 @@ public class GameEventsHandler : MonoBehaviour
 			string PieceToFind = "Z";
 			string PieceToReplace = "H";
 
-			Regex TrueRegCntWZ = new Regex(PieceToFind);
-
-			int holylightCount = gameHandler.TrinketInv.FindAll(trinket => trinket == TrinketID).Count;
 			string[] SplitFEN = fen.Split(' ');
 			string OnlyStats = " " + SplitFEN[1] + " " + SplitFEN[2] + " " + SplitFEN[3] + " " + SplitFEN[4] + " " + SplitFEN[5];
 
@@ -200,18 +197,16 @@ public class GameEventsHandler : MonoBehaviour
 				{
 					string[] CharList = CleanFEN.Select(c => c.ToString()).ToArray();
 
-					int LegCWZ = TrueRegCntWZ.Matches(CleanFEN).Count;
-
 					List<int> ZIndex = new List<int>();
 					for (int i = 0; i < CharList.Length; i++)
 					{
-						if (CharList[i] == "Z")
+						if (CharList[i] == PieceToFind)
 						{
 							ZIndex.Add(i);
 						}
 					}
 
-					int pos = ZIndex.ToArray()[gameHandler.r.Next(0, ZIndex.Count)];
+					int pos = ZIndex[gameHandler.r.Next(0, ZIndex.Count)];
 					gameHandler.randomCount++;
 					CharList[pos] = PieceToReplace;
 
@@ -245,7 +240,7 @@ public class GameEventsHandler : MonoBehaviour
 			string PieceToFind = "N";
 			string PieceToReplace = "C";
 
-			Regex TrueRegCntWZ = new Regex(PieceToFind);
+			Regex PieceRegex = new Regex(PieceToFind);
 
 			int DesertCount = gameHandler.TrinketInv.FindAll(trinket => trinket == TrinketID).Count;
 			Debug.Log(DesertCount);
@@ -258,13 +253,13 @@ public class GameEventsHandler : MonoBehaviour
 			{
 				string[] CharList = CleanFEN.Select(c => c.ToString()).ToArray();
 
-				int LegCWZ = TrueRegCntWZ.Matches(CleanFEN).Count;
+				int PieceCount = PieceRegex.Matches(CleanFEN).Count;
 
 				// Caps the count at the number of N present. For example, 3 trinkets with 2
 				// knights gives 2 conversions.
-				if ((DesertCount > LegCWZ))
+				if ((DesertCount > PieceCount))
 				{
-					DesertCount = LegCWZ;
+					DesertCount = PieceCount;
 				}
 
 				List<int> NIndex = new List<int>();
@@ -278,7 +273,7 @@ public class GameEventsHandler : MonoBehaviour
 
 				for (int i = 1; i <= DesertCount; i++)
 				{
-					int pos = NIndex.ToArray()[i - 1];
+					int pos = NIndex[i - 1];
 					CharList[pos] = PieceToReplace;
 				}
 
@@ -298,20 +293,19 @@ public class GameEventsHandler : MonoBehaviour
 		string TrinketID = "Double_Trouble";
 		if (gameHandler.TrinketInv.Contains(TrinketID))
 		{
-			string NullPiece = "N";
-			string CarbonPiece = "C";
-			string QueenPiece = "V";
+			string KnightPiece = "N";
+			string CamelPiece = "C";
+			string PieceToReplace = "V";
 
-			int dtCount = gameHandler.TrinketInv.FindAll(trinket => trinket == TrinketID).Count;
 			string[] SplitFEN = fen.Split(' ');
 			string OnlyStats = " " + SplitFEN[1] + " " + SplitFEN[2] + " " + SplitFEN[3] + " " + SplitFEN[4] + " " + SplitFEN[5];
 
 			string CleanFEN = SplitFEN[0];
 
-			if ((CleanFEN.Contains(NullPiece) && CleanFEN.Contains(CarbonPiece)))
+			if ((CleanFEN.Contains(KnightPiece) && CleanFEN.Contains(CamelPiece)))
 			{
-				CleanFEN = CleanFEN.Replace(NullPiece, QueenPiece);
-				CleanFEN = CleanFEN.Replace(CarbonPiece, QueenPiece);
+				CleanFEN = CleanFEN.Replace(KnightPiece, PieceToReplace);
+				CleanFEN = CleanFEN.Replace(CamelPiece, PieceToReplace);
 				fen = CleanFEN + OnlyStats;
 				return fen;
 			}
@@ -331,7 +325,7 @@ public class GameEventsHandler : MonoBehaviour
 		{
 
 			string PieceToFind = "P";
-			Regex TrueRegCntWZ = new Regex(PieceToFind);
+			Regex PieceRegex = new Regex(PieceToFind);
 			string PieceToReplace = "M";
 
 			int promoFieldCount = gameHandler.TrinketInv.FindAll(trinket => trinket == TrinketID).Count;
@@ -344,7 +338,7 @@ public class GameEventsHandler : MonoBehaviour
 			{
 				string[] CharList = CleanFEN.Select(c => c.ToString()).ToArray();
 
-				int LegCWZ = TrueRegCntWZ.Matches(CleanFEN).Count;
+				int PieceCount = PieceRegex.Matches(CleanFEN).Count;
 
 				// The offset is counted from the end of the string, so it depends on how the last
 				// ranks are written. A different placement there points at a different square.
@@ -364,23 +358,23 @@ public class GameEventsHandler : MonoBehaviour
 
 				// Caps at the P count measured before the fixed-square change. Random picks may
 				// land on a pawn that is already M, so fewer pawns can change.
-				if (promoFieldCount > LegCWZ)
+				if (promoFieldCount > PieceCount)
 				{
-					promoFieldCount = LegCWZ;
+					promoFieldCount = PieceCount;
 				}
 
-				List<int> NIndex = new List<int>();
+				List<int> PieceIndex = new List<int>();
 				for (int i = 0; i < CharList.Length; i++)
 				{
 					if (CharList[i] == PieceToFind)
 					{
-						NIndex.Add(i);
+						PieceIndex.Add(i);
 					}
 				}
 
 				for (int i = 1; i <= promoFieldCount; i++)
 				{
-					int pos = NIndex.ToArray()[gameHandler.r.Next(0, NIndex.Count)];
+					int pos = PieceIndex[gameHandler.r.Next(0, PieceIndex.Count)];
 					gameHandler.randomCount++;
 					CharList[pos] = PieceToReplace;
 				}
@@ -405,9 +399,9 @@ public class GameEventsHandler : MonoBehaviour
 
 			string PieceToFind = "P";
 			string PieceToReplace = "S";
-			Regex TrueRegCntWZ = new Regex(PieceToFind);
+			Regex PieceRegex = new Regex(PieceToFind);
 
-			int superPFieldCount = gameHandler.TrinketInv.FindAll(trinket => trinket == TrinketID).Count;
+			int superPawnianCount = gameHandler.TrinketInv.FindAll(trinket => trinket == TrinketID).Count;
 			string[] SplitFEN = fen.Split(' ');
 			string OnlyStats = " " + SplitFEN[1] + " " + SplitFEN[2] + " " + SplitFEN[3] + " " + SplitFEN[4] + " " + SplitFEN[5];
 
@@ -417,25 +411,25 @@ public class GameEventsHandler : MonoBehaviour
 			{
 				string[] CharList = CleanFEN.Select(c => c.ToString()).ToArray();
 
-				int LegCWZ = TrueRegCntWZ.Matches(CleanFEN).Count;
+				int PieceCount = PieceRegex.Matches(CleanFEN).Count;
 
-				if (superPFieldCount > LegCWZ)
+				if (superPawnianCount > PieceCount)
 				{
-					superPFieldCount = LegCWZ;
+					superPawnianCount = PieceCount;
 				}
 
-				List<int> NIndex = new List<int>();
+				List<int> PieceIndex = new List<int>();
 				for (int i = 0; i < CharList.Length; i++)
 				{
 					if (CharList[i] == PieceToFind)
 					{
-						NIndex.Add(i);
+						PieceIndex.Add(i);
 					}
 				}
 
-				for (int i = 1; i <= superPFieldCount; i++)
+				for (int i = 1; i <= superPawnianCount; i++)
 				{
-					int pos = NIndex.ToArray()[gameHandler.r.Next(0, NIndex.Count)];
+					int pos = PieceIndex[gameHandler.r.Next(0, PieceIndex.Count)];
 					gameHandler.randomCount++;
 					CharList[pos] = PieceToReplace;
 				}
@@ -461,7 +455,7 @@ public class GameEventsHandler : MonoBehaviour
 
 			string PieceToFind = "Q";
 			string PieceToReplace = "A";
-			Regex TrueRegCntWZ = new Regex(PieceToFind);
+			Regex PieceRegex = new Regex(PieceToFind);
 
 			int amazonCount = gameHandler.TrinketInv.FindAll(trinket => trinket == TrinketID).Count;
 			string[] SplitFEN = fen.Split(' ');
@@ -473,25 +467,25 @@ public class GameEventsHandler : MonoBehaviour
 			{
 				string[] CharList = CleanFEN.Select(c => c.ToString()).ToArray();
 
-				int LegCWZ = TrueRegCntWZ.Matches(CleanFEN).Count;
+				int PieceCount = PieceRegex.Matches(CleanFEN).Count;
 
-				if (amazonCount > LegCWZ)
+				if (amazonCount > PieceCount)
 				{
-					amazonCount = LegCWZ;
+					amazonCount = PieceCount;
 				}
 
-				List<int> NIndex = new List<int>();
+				List<int> PieceIndex = new List<int>();
 				for (int i = 0; i < CharList.Length; i++)
 				{
 					if (CharList[i] == PieceToFind)
 					{
-						NIndex.Add(i);
+						PieceIndex.Add(i);
 					}
 				}
 
 				for (int i = 1; i <= amazonCount; i++)
 				{
-					int pos = NIndex.ToArray()[0];
+					int pos = PieceIndex[0];
 					gameHandler.randomCount++;
 					CharList[pos] = PieceToReplace;
 				}
@@ -518,7 +512,6 @@ public class GameEventsHandler : MonoBehaviour
 			string PieceWhiteFind = "Q";
 			string PieceBlackFind = "q";
 
-			int ferzCount = gameHandler.TrinketInv.FindAll(trinket => trinket == TrinketID).Count;
 			string[] SplitFEN = fen.Split(' ');
 			string OnlyStats = " " + SplitFEN[1] + " " + SplitFEN[2] + " " + SplitFEN[3] + " " + SplitFEN[4] + " " + SplitFEN[5];
 
@@ -540,7 +533,6 @@ public class GameEventsHandler : MonoBehaviour
 
 				foreach (int i in PieceIndex)
 				{
-					string Piece = CharList[i];
 					CharList[i] = CharList[i] == CharList[i].ToUpper() ? "F" : "f";
 				}
 
@@ -563,7 +555,7 @@ public class GameEventsHandler : MonoBehaviour
 		{
 
 			string PieceToFind = "R";
-			Regex TrueRegCntWZ = new Regex(PieceToFind);
+			Regex PieceRegex = new Regex(PieceToFind);
 			string PieceToReplace = "E";
 
 			int SenateCount = gameHandler.TrinketInv.FindAll(trinket => trinket == TrinketID).Count;
@@ -576,25 +568,25 @@ public class GameEventsHandler : MonoBehaviour
 			{
 				string[] CharList = CleanFEN.Select(c => c.ToString()).ToArray();
 
-				int LegCWZ = TrueRegCntWZ.Matches(CleanFEN).Count;
+				int PieceCount = PieceRegex.Matches(CleanFEN).Count;
 
-				if (SenateCount > LegCWZ)
+				if (SenateCount > PieceCount)
 				{
-					SenateCount = LegCWZ;
+					SenateCount = PieceCount;
 				}
 
-				List<int> NIndex = new List<int>();
+				List<int> PieceIndex = new List<int>();
 				for (int i = 0; i < CharList.Length; i++)
 				{
 					if (CharList[i] == PieceToFind)
 					{
-						NIndex.Add(i);
+						PieceIndex.Add(i);
 					}
 				}
 
 				for (int i = 1; i <= SenateCount; i++)
 				{
-					int pos = NIndex.ToArray()[i - 1];
+					int pos = PieceIndex[i - 1];
 					CharList[pos] = PieceToReplace;
 				}
 				Debug.Log(OnlyStats);

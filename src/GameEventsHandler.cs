@@ -661,9 +661,9 @@ public class GameEventsHandler : MonoBehaviour
 									PieceInfo WazirPiece = OriginTile.PieceOccupied;
 									// Special move text is origin plus target in lower case, for
 									// example "e2e4".
-									string newFEN = originTruePos.ToLower() + xFile.ToLower() + numbers[3];
+									string specialMove = originTruePos.ToLower() + xFile.ToLower() + numbers[3];
 									TileInfo targetTile = GameObject.Find("/Board/" + xFile + numbers[3]).GetComponent<TileInfo>();
-									specialMoveList.Add(new KeyValuePair<string, string>(newFEN, "Wazir_Upgrade"));
+									specialMoveList.Add(new KeyValuePair<string, string>(specialMove, TrinketID));
 
 									// + That WAZIR! Upgrade
 									if (!WazirPiece.AvailibleMoves.Contains(targetTile))
@@ -694,11 +694,11 @@ public class GameEventsHandler : MonoBehaviour
 		string TrinketID = "Wazir_Upgrade";
 		if (gameHandler.TrinketInv.Contains(TrinketID) && (piece.PieceName == "Pawn") && piece.isWhite)
 		{
-			int CheckDirInt = int.Parse(from[1].ToString());
-			int CheckDirIntF = int.Parse(to[1].ToString());
+			int FromRank = int.Parse(from[1].ToString());
+			int ToRank = int.Parse(to[1].ToString());
 
-			Debug.Log(string.Format("Distance = {0}", (CheckDirIntF - CheckDirInt)));
-			if (((CheckDirIntF - CheckDirInt) == 2) && WazirCount > 0)
+			Debug.Log(string.Format("Distance = {0}", (ToRank - FromRank)));
+			if (((ToRank - FromRank) == 2) && WazirCount > 0)
 			{
 				TileInfo TileSpawn = GameObject.Find("/Board/" + from.Trim().ToUpper()).GetComponent<TileInfo>();
 				StartCoroutine(addWazir(TileSpawn));

@@ -78,7 +78,7 @@ public class GameEventsHandler : MonoBehaviour
 
 	void GetSpecialMoves()
 	{
-		AddIlvaticanoSpecialMove();
+		AddIlVanticanoSpecialMove();
 		AddWazirSpecialMove();
 	}
 
@@ -721,7 +721,7 @@ public class GameEventsHandler : MonoBehaviour
 	/// Looks for two black pawns framed by two bishop-type pieces (B, Z or H). It adds a swap move
 	/// in each direction between the outer pieces.
 	/// </summary>
-	void AddIlvaticanoSpecialMove()
+	void AddIlVanticanoSpecialMove()
 	{
 		string TrinketID = "IlVanticano";
 		string TrinketIDBoom = "IlVanticanoBOOM";
@@ -755,8 +755,7 @@ public class GameEventsHandler : MonoBehaviour
 						// Index on row to find
 						if (searchR.IsMatch(str))
 						{
-							int num = 1;
-							num = int.Parse(str) - 1;
+							int num = int.Parse(str) - 1;
 							counter += num;
 
 						}
@@ -768,23 +767,21 @@ public class GameEventsHandler : MonoBehaviour
 							// breaks the match, so only four touching pieces count.
 							if ((i + 3) < row.Length)
 							{
-								bool BCheck = (row[i + 1] == 'p');
-								bool BCheck2 = (row[i + 2] == 'p');
-								bool ZCheck = searchV.IsMatch(row[i + 3].ToString());
-								if ((BCheck & BCheck2) & ZCheck)
+								bool PawnCheck = (row[i + 1] == 'p');
+								bool PawnCheck2 = (row[i + 2] == 'p');
+								bool BishopCheck = searchV.IsMatch(row[i + 3].ToString());
+								if ((PawnCheck & PawnCheck2) & BishopCheck)
 								{
 									// With the BOOM trinket, the move is tagged with the BOOM id
 									// so the handler can tell which variant was played.
 									string TrinketToPush = gameHandler.TrinketInv.Contains(TrinketIDBoom) ? TrinketIDBoom : TrinketID;
 
-									string newFEN = originTruePos.ToLower();
+									string originSquare = originTruePos.ToLower();
 									string xFileF = letters[counter + 3].ToString();
-									string newFENF = xFileF.ToLower() + newNumbers;
-									string tempSwap_1 = newFEN;
-									string tempSwap_2 = newFENF;
+									string targetSquare = xFileF.ToLower() + newNumbers;
 
 									TileInfo originTile = GameObject.Find("/Board/" + originTruePos).GetComponent<TileInfo>();
-									TileInfo targetTile = GameObject.Find("/Board/" + newFENF.ToUpper()).GetComponent<TileInfo>();
+									TileInfo targetTile = GameObject.Find("/Board/" + targetSquare.ToUpper()).GetComponent<TileInfo>();
 
 									PieceInfo pieceOne = originTile.PieceOccupied;
 									PieceInfo pieceTwo = targetTile.PieceOccupied;
@@ -792,8 +789,8 @@ public class GameEventsHandler : MonoBehaviour
 									pieceOne.AvailibleMoves.Add(targetTile);
 									pieceTwo.AvailibleMoves.Add(originTile);
 
-									specialMoveList.Add(new KeyValuePair<string, string>(newFEN + newFENF, TrinketToPush));
-									specialMoveList.Add(new KeyValuePair<string, string>(newFENF + tempSwap_1, TrinketToPush));
+									specialMoveList.Add(new KeyValuePair<string, string>(originSquare + targetSquare, TrinketToPush));
+									specialMoveList.Add(new KeyValuePair<string, string>(targetSquare + originSquare, TrinketToPush));
 								}
 							}
 						}

@@ -1051,7 +1051,7 @@ public class GameEventsHandler : MonoBehaviour
 				{
 					List<TileInfo> AdjTiles = pieceCheck.CurrentTile.AdjacentTiles;
 
-					bool QueenCheck = false; bool Amazoncheck = false; TileInfo EmptyTile = null;
+					bool QueenCheck = false;
 
 					foreach (TileInfo tile in AdjTiles)
 					{
@@ -1061,14 +1061,8 @@ public class GameEventsHandler : MonoBehaviour
 
 							if ((adjPiece.PieceName == "Queen" || adjPiece.PieceName == "Amazon") && adjPiece.isWhite)
 							{
-
-								Amazoncheck = adjPiece.PieceName == "Amazon" ? true : false;
 								QueenCheck = true;
 							}
-						}
-						else
-						{
-							EmptyTile = tile;
 						}
 					}
 
